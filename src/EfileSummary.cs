@@ -236,7 +236,7 @@ namespace SeiMobile.Droid
                     {
                         myWebClient.Headers.Add("FilerUserName", localData.UserName);
                         myWebClient.Headers.Add("FilerPassword", localData.Password);
-                        myWebClient.DownloadFile("https://efiling.example/filer/SEI/Documents/SEI_ViewDraft/" + localData.CurrentDocumentId, filePath);
+                        myWebClient.DownloadFile(Constants.SERVER_URL + "SEI/Documents/SEI_ViewDraft/" + localData.CurrentDocumentId, filePath);
 
                         Intent objIntent = new Intent(Intent.ActionView);
                         objIntent.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(filePath)), "application/pdf");
