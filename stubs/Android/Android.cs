@@ -359,7 +359,19 @@ namespace Android.Widget
 {
     public class TextView : View
     {
-        public string Text { get; set; }
+        string text;
+
+        /// <summary>New text in an edit field hides its error, as when the user types.</summary>
+        public string Text
+        {
+            get => text;
+            set
+            {
+                text = value;
+                if (this is EditText)
+                    Error = null;
+            }
+        }
         public string Error { get; set; }
         public Color? TextColor { get; private set; }
         public int MaxWidth { get; private set; }

@@ -14,7 +14,7 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 
-namespace SeiMobile.Device
+namespace Stubs
 {
     public static class Device
     {
