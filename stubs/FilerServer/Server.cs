@@ -77,42 +77,34 @@ namespace FilerServer
                 return Results.Json(new { IsValid = true, Message = "Your password was sent to " + filer.UserName + "." });
             });
 
-            // Saves only the cover-page fields sent, then answers the whole document.
-            documents.MapPost("SEI_CoverPageDataEntry", async (HttpRequest request) =>
+            // Each document request checks the login and the document, does its work, then
+            // answers the whole document.
+            void MapDocumentPost(string path, Action<Filer, IFormCollection> work) =>
+                documents.MapPost(path, async (HttpRequest request) =>
+                {
+                    var form = await request.ReadFormAsync();
+                    var filer = FindDocument(form);
+                    if (filer == null)
+                        return Refused("The login or the document is not valid.");
+                    work(filer, form);
+                    return Answer(filer);
+                });
+
+            // Saves only the cover-page fields sent.
+            MapDocumentPost("SEI_CoverPageDataEntry", (filer, form) =>
             {
-                var form = await request.ReadFormAsync();
-                var filer = FindDocument(form);
-                if (filer == null)
-                    return Refused("The login or the document is not valid.");
                 foreach (var field in form.Where(f => filer.Document.ContainsKey(f.Key)))
                     filer.Document[field.Key] = filer.Document[field.Key]?.GetValueKind() is JsonValueKind.True or JsonValueKind.False
                         ? JsonValue.Create(bool.Parse(field.Value)) : JsonValue.Create((string)field.Value);
-                return Answer(filer);
             });
 
-            documents.MapPost("SEI_CreateDraft", async (HttpRequest request) =>
-            {
-                var form = await request.ReadFormAsync();
-                var filer = FindDocument(form);
-                if (filer == null)
-                    return Refused("The login or the document is not valid.");
-                filer.DraftCreated = form["SystemTime"];
-                return Answer(filer);
-            });
+            MapDocumentPost("SEI_CreateDraft", (filer, form) => filer.DraftCreated = form["SystemTime"]);
 
-            documents.MapPost("SEI_Efile", async (HttpRequest request) =>
+            MapDocumentPost("SEI_Efile", (filer, form) => filer.Efiling = new JsonObject
             {
-                var form = await request.ReadFormAsync();
-                var filer = FindDocument(form);
-                if (filer == null)
-                    return Refused("The login or the document is not valid.");
-                filer.Efiling = new JsonObject
-                {
-                    ["EfileSignature"] = (string)form["EfileSignature"],
-                    ["EfileSignatureDate"] = (string)form["EfileSignatureDate"],
-                    ["EfileNotificationEmail"] = (string)form["EfileNotificationEmail"],
-                };
-                return Answer(filer);
+                ["EfileSignature"] = (string)form["EfileSignature"],
+                ["EfileSignatureDate"] = (string)form["EfileSignatureDate"],
+                ["EfileNotificationEmail"] = (string)form["EfileNotificationEmail"],
             });
 
             // The draft as a PDF of the document's fields, for the filer named in the headers.
