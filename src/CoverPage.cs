@@ -51,6 +51,8 @@ namespace SeiMobile.Droid {
                     progress.Dismiss (); 
                 }
             }).ContinueWith(task => {
+                if (!string.IsNullOrEmpty(msg))
+                    OnFailure(FindViewById<EditText> (Resource.Id.etCoverPageName_FirstName), msg);
                 HandleData(data);
             },TaskScheduler.FromCurrentSynchronizationContext());   
         }
@@ -221,6 +223,8 @@ namespace SeiMobile.Droid {
                     progress.Dismiss (); 
                 }
             }).ContinueWith(task => {
+                if (!string.IsNullOrEmpty(msg))
+                    OnFailure(FindViewById<EditText> (Resource.Id.etCoverPageAddress_Line1), msg);
                 HandleData(data);
             },TaskScheduler.FromCurrentSynchronizationContext());   
         }
@@ -378,6 +382,8 @@ namespace SeiMobile.Droid {
                     progress.Dismiss (); 
                 }
             }).ContinueWith(task => {
+                if (!string.IsNullOrEmpty(msg))
+                    OnFailure(FindViewById<EditText> (Resource.Id.etCoverPageJurisdiction_City), msg);
                 HandleData(data);
             },TaskScheduler.FromCurrentSynchronizationContext());     
         }

@@ -41,6 +41,8 @@ namespace SeiMobile.Droid
                 }
             }).ContinueWith((task) =>
                              {
+                                 if (!string.IsNullOrEmpty(msg))
+                                     OnFailure(FindViewById<EditText>(Resource.Id.etCoverPageOfficeAgency), msg);
                                  HandleData(data);
                              }, TaskScheduler.FromCurrentSynchronizationContext());
 		}

@@ -49,6 +49,8 @@ namespace SeiMobile.Droid
                 }
             }).ContinueWith((task) =>
             {
+                if (!string.IsNullOrEmpty(msg))
+                    OnFailure(null, msg);
                 HandleData(data);
             }, TaskScheduler.FromCurrentSynchronizationContext());
         }
@@ -228,7 +230,7 @@ namespace SeiMobile.Droid
                 var filePath = Path.Combine(fileSaveLocation.Path, fileName);
 
 
-                WebClient myWebClient = new WebClient();
+                using (WebClient myWebClient = new WebClient())
                 using (var db = new Database(Database.DatabaseFilePath))
                 {
                     var localData = db.GetLocalData();
@@ -242,8 +244,8 @@ namespace SeiMobile.Droid
                         objIntent.SetDataAndType(Android.Net.Uri.FromFile(new Java.IO.File(filePath)), "application/pdf");
 
                         objIntent.SetFlags(ActivityFlags.GrantReadUriPermission);
-                        objIntent.SetFlags(ActivityFlags.NewTask);
-                        objIntent.SetFlags(ActivityFlags.NoHistory);
+                        objIntent.AddFlags(ActivityFlags.NewTask);
+                        objIntent.AddFlags(ActivityFlags.NoHistory);
 
 
                         Intent intent = Intent.CreateChooser(objIntent, "Choose Pdf Viewer...");

@@ -11,7 +11,8 @@ namespace SeiMobile.Droid
 	{
 		/// <summary>
 		/// Posts only the login and document id to the cover-page endpoint, which then saves
-		/// nothing and answers the whole saved document.
+		/// nothing and answers the whole saved document. A request that fails, such as with no
+		/// network, throws, so the caller's catch reports it.
 		/// </summary>
 		protected SEI_DataEntryModel GetDataFromServer()
 		{
@@ -25,7 +26,10 @@ namespace SeiMobile.Droid
 			request.AddParameter("Password", data.Password);
 			request.AddParameter("SystemTime", DateTime.Now);
 			request.AddParameter("DocumentId", data.CurrentDocumentId);
-			return SeiRestClient.Instance.RestClient.Execute<SEI_DataEntryModel>(request).Data;
+			var response = SeiRestClient.Instance.RestClient.Execute<SEI_DataEntryModel>(request);
+			if (response.ErrorException != null)
+				throw response.ErrorException;
+			return response.Data;
 		}
 	}
 }

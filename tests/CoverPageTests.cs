@@ -1,5 +1,7 @@
 using System;
+using Android.Content;
 using Android.Widget;
+using SeiMobile.Droid;
 using Xunit;
 
 namespace SeiMobile.Tests
@@ -78,6 +80,20 @@ namespace SeiMobile.Tests
 
             Do("back", $"date dpAnnualEffective {year}-03-15", "click btnCoverPageStatementType_Submit");
             Assert.Equal(new DateTime(year, 3, 15).ToShortDateString(), (string)Jane.Document["Annual_StartDate"]);
+        }
+
+        [Theory]
+        [InlineData(typeof(CoverPageMain))]
+        [InlineData(typeof(CoverPageAddress))]
+        [InlineData(typeof(CoverPageJurisdiction))]
+        [InlineData(typeof(EfileSummary))]
+        public void J5_to_J10_a_screen_whose_load_fails_tells_the_user(Type screen)
+        {
+            LogIn();
+            Output.Clear();
+            WithoutServer(() => { new Context().StartActivity(new Intent(new Context(), screen)); Do("show"); });
+            Assert.Equal(screen.Name, Screen);
+            Assert.Contains("Toast: Unknown error occurred. Please try again.", Output);
         }
 
         [Fact]

@@ -172,6 +172,8 @@ namespace Android.Content
             return this;
         }
 
+        public Intent AddFlags(ActivityFlags flags) => SetFlags(Flags | flags);
+
         public static Intent CreateChooser(Intent target, string title) =>
             new Intent(ActionChooser) { target = target }.PutExtra("android.intent.extra.TITLE", title);
 
