@@ -90,7 +90,6 @@ namespace SeiMobile.Tests
         public void J5_to_J10_a_screen_whose_load_fails_tells_the_user(Type screen)
         {
             LogIn();
-            Output.Clear();
             WithoutServer(() => { new Context().StartActivity(new Intent(new Context(), screen)); Do("show"); });
             Assert.Equal(screen.Name, Screen);
             Assert.Contains("Toast: Unknown error occurred. Please try again.", Output);
