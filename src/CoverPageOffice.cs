@@ -134,20 +134,20 @@ namespace SeiMobile.Droid
 		private void HandleResult(IRestResponse<SEI_DataEntryModel> model, string Message)
 		{
             var error = string.Empty;
-			var line27 = FindViewById<EditText>(Resource.Id.efileTosTitle);
+			var efileTosTitle = FindViewById<EditText>(Resource.Id.efileTosTitle);
             if (model != null && model.Data != null) {
                 if (model.Data.IsValid)
 				{	
 					StartActivity(typeof(EfileSummary));
 				}
 				else
-				OnFailure(line27, model.Data.Message);
+				OnFailure(efileTosTitle, model.Data.Message);
 			}
 			else {
 				if (!string.IsNullOrEmpty(Message))
-					OnFailure (line27, Message);
+					OnFailure (efileTosTitle, Message);
 				else
-					OnFailure(line27, "No valid response was received from the server");
+					OnFailure(efileTosTitle, "No valid response was received from the server");
 			}
 		}
 

@@ -30,9 +30,9 @@ namespace SeiMobile.Droid
 
             rdbTypeAnnual.Text = string.Format("Annual Period Covered is 1/1/{0} to 12/31/{0}", START_OF_YEAR.Year);
 
-            rdbTypeAnnual = FindViewById<RadioButton>(Resource.Id.rdbTypeAnnualOther);
-			rdbTypeAnnual.Checked = false;
-            rdbTypeAnnual.Text = string.Format("Annual Period is from the start date below to 12/31/{0}", START_OF_YEAR.Year);
+            var rdbTypeAnnualOther = FindViewById<RadioButton>(Resource.Id.rdbTypeAnnualOther);
+			rdbTypeAnnualOther.Checked = false;
+            rdbTypeAnnualOther.Text = string.Format("Annual Period is from the start date below to 12/31/{0}", START_OF_YEAR.Year);
 
 			var dpAnnualEffective = FindViewById<DatePicker>(Resource.Id.dpAnnualEffective);
 			dpAnnualEffective.DateTime = START_OF_YEAR;	

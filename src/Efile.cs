@@ -95,7 +95,7 @@ namespace SeiMobile.Droid
 		private void HandleResult(IRestResponse<SEI_DataEntryModel> model, string Message)
 		{
 			var error = string.Empty;
-			var efileTitle = FindViewById<EditText>(Resource.Id.etEfileSignature);
+			var etEfileSignature = FindViewById<EditText>(Resource.Id.etEfileSignature);
 			if (model != null && model.Data != null) {
 				if (model.Data.IsValid)
 				{
@@ -104,13 +104,13 @@ namespace SeiMobile.Droid
 					StartActivity(intent);
 				}
 				else
-				OnFailure(efileTitle, model.Data.Message);
+				OnFailure(etEfileSignature, model.Data.Message);
 			}
 			else {
 				if (!string.IsNullOrEmpty(Message))
-					OnFailure (efileTitle, Message);
+					OnFailure (etEfileSignature, Message);
 				else
-					OnFailure(efileTitle, "No valid response was received from the server");
+					OnFailure(etEfileSignature, "No valid response was received from the server");
 			}
 		}
 	}
