@@ -133,7 +133,6 @@ namespace SeiMobile.Droid
 
 		private void HandleResult(IRestResponse<SEI_DataEntryModel> model, string Message)
 		{
-            var error = string.Empty;
 			var efileTosTitle = FindViewById<EditText>(Resource.Id.efileTosTitle);
             if (model != null && model.Data != null) {
                 if (model.Data.IsValid)

@@ -88,7 +88,6 @@ namespace SeiMobile.Droid
 
 		private void HandleResult(IRestResponse<SEI_DataEntryModel> model, string Message)
 		{
-            var error = string.Empty;
             var rdbTypeAnnual = FindViewById<RadioButton>(Resource.Id.rdbTypeAnnual);
             if (model != null && model.Data != null) {
                 if (model.Data.IsValid)

@@ -94,7 +94,6 @@ namespace SeiMobile.Droid
 
 		private void HandleResult(IRestResponse<SEI_DataEntryModel> model, string Message)
 		{
-			var error = string.Empty;
 			var etEfileSignature = FindViewById<EditText>(Resource.Id.etEfileSignature);
 			if (model != null && model.Data != null) {
 				if (model.Data.IsValid)

@@ -57,15 +57,13 @@ namespace SeiMobile.Droid
 
         private int ConvertPixelsToDp(float pixelValue)
         {
-            var dp = (int)((pixelValue) / Resources.DisplayMetrics.Density);
-            return dp;
+            return (int)(pixelValue / Resources.DisplayMetrics.Density);
         }
 
         private int GetWidthForTextValue()
         {
             var metrics = Resources.DisplayMetrics;
             var widthDp = ConvertPixelsToDp(metrics.WidthPixels);
-            var heightDp = ConvertPixelsToDp(metrics.HeightPixels);
             if (widthDp <= 400)
             {
                 return 400;

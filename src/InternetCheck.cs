@@ -9,11 +9,10 @@ namespace SeiMobile.Droid
     public static class InternetCheck
     {
 
-        public static bool HasInternet(ConnectivityManager Manager)
+        public static bool HasInternet(ConnectivityManager connectivityManager)
         {
             try
             {
-                var connectivityManager = Manager;
                 if (connectivityManager != null)
                 {
                     var networkInfo = connectivityManager.ActiveNetworkInfo;

@@ -314,7 +314,6 @@ namespace Android.Util
     {
         public float Density => 3f;
         public int WidthPixels => 1080;
-        public int HeightPixels => 1920;
     }
 }
 
