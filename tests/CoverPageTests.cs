@@ -9,7 +9,7 @@ namespace SeiMobile.Tests
     public class CoverPageTests : AppTest
     {
         [Fact]
-        public void J5_name_loads_checks_saves_and_opens_address()
+        public void name_loads_checks_saves_and_opens_address()
         {
             LogIn();
             Assert.Equal(("Jane", "Q", "Filer"), (Text("etCoverPageName_FirstName"), Text("etCoverPageName_MiddleName"), Text("etCoverPageName_LastName")));
@@ -23,7 +23,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J6_address_loads_checks_saves_and_opens_jurisdiction()
+        public void address_loads_checks_saves_and_opens_jurisdiction()
         {
             LogInAndPass(1);
             Assert.Equal("Sacramento", Text("etCoverPageAddress_City"));
@@ -36,7 +36,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J7_jurisdiction_sets_its_boxes_saves_and_opens_statement_type()
+        public void jurisdiction_sets_its_boxes_saves_and_opens_statement_type()
         {
             Jane.Document["IsState"] = true;
             LogInAndPass(2);
@@ -51,7 +51,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J7_jurisdiction_wants_a_text_for_a_checked_box_and_one_box_at_least()
+        public void jurisdiction_wants_a_text_for_a_checked_box_and_one_box_at_least()
         {
             LogInAndPass(2);
             Do("click cbCoverPageJurisdictionCity", "click btnCoverPageJurisdiction_Submit");
@@ -66,7 +66,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J8_statement_type_names_last_year_and_sends_the_start_date_only_when_changed()
+        public void statement_type_names_last_year_and_sends_the_start_date_only_when_changed()
         {
             var year = DateTime.Now.Year - 1;
             Jane.Document["IsAnnual"] = false;
@@ -87,7 +87,7 @@ namespace SeiMobile.Tests
         [InlineData(typeof(CoverPageAddress))]
         [InlineData(typeof(CoverPageJurisdiction))]
         [InlineData(typeof(EfileSummary))]
-        public void J5_to_J10_a_screen_whose_load_fails_tells_the_user(Type screen)
+        public void a_screen_whose_load_fails_tells_the_user(Type screen)
         {
             LogIn();
             WithoutServer(() => { new Context().StartActivity(new Intent(new Context(), screen)); Do("show"); });
@@ -96,7 +96,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J9_office_loads_checks_saves_and_opens_the_summary()
+        public void office_loads_checks_saves_and_opens_the_summary()
         {
             LogInAndPass(4);
             Assert.Equal("Planning Commission", Text("etCoverPageOfficeDepartment"));

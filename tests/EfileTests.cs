@@ -13,7 +13,7 @@ namespace SeiMobile.Tests
     public class EfileTests : AppTest
     {
         [Fact]
-        public void J10_summary_shows_the_document_creates_the_draft_and_opens_efile()
+        public void summary_shows_the_document_creates_the_draft_and_opens_efile()
         {
             LogInAndPass(5);
             Assert.Equal("EfileSummary", Screen);
@@ -26,7 +26,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J11_draft_pdf_is_downloaded_and_handed_to_a_viewer()
+        public void draft_pdf_is_downloaded_and_handed_to_a_viewer()
         {
             LogInAndPass(5);
             Do("click btnDownloadPdf");
@@ -41,7 +41,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J11_a_refused_download_shows_its_message()
+        public void a_refused_draft_pdf_download_shows_its_message()
         {
             LogInAndPass(5);
             Jane.Password = "changed";
@@ -51,7 +51,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J12_efile_checks_signs_today_and_files_on_the_server()
+        public void efile_checks_signs_today_and_files_on_the_server()
         {
             LogInAndPass(5);
             Do("click btnGoToEfile");
@@ -70,7 +70,7 @@ namespace SeiMobile.Tests
         [InlineData("True", "Your E-Filing was submitted successfully. Please check your E-Mail, jane.filer@example.org, for the results of your E-Filing attempt.")]
         [InlineData("False", "Your E-Filing submission failed. Please try again.")]
         [InlineData(null, "Your E-Filing submission failed. Please try again.")]
-        public void J13_status_tells_the_outcome(string isValid, string message)
+        public void status_tells_the_outcome(string isValid, string message)
         {
             LogIn();
             var intent = new Intent(new Context(), typeof(EfileStatus));

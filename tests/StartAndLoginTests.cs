@@ -9,7 +9,7 @@ namespace SeiMobile.Tests
     public class StartAndLoginTests : AppTest
     {
         [Fact]
-        public void J1_start_creates_the_local_record_then_fills_the_saved_login()
+        public void start_creates_the_local_record_then_fills_the_saved_login()
         {
             Device.Launch(false);
             Assert.Equal("Main", Screen);
@@ -29,7 +29,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J2_start_without_network_opens_NoInternet()
+        public void start_without_network_opens_NoInternet()
         {
             Device.Launch(true);
             Assert.Equal("NoInternet", Screen);
@@ -39,7 +39,7 @@ namespace SeiMobile.Tests
         [InlineData("", "x", "etCoverPageEmail", "E-Mail Required")]
         [InlineData("not-an-email", "x", "etCoverPageEmail", "Valid E-Mail Required")]
         [InlineData("jane.filer@example.org", "", "etCoverPagePassword", "Password Required")]
-        public void J3_login_checks_its_fields_before_asking_the_server(string email, string password, string field, string message)
+        public void login_checks_its_fields_before_asking_the_server(string email, string password, string field, string message)
         {
             LogIn(email, password);
             Assert.Equal("Main", Screen);
@@ -50,7 +50,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J3_login_with_one_position_saves_it_and_opens_the_cover_page()
+        public void login_with_one_position_saves_it_and_opens_the_cover_page()
         {
             LogIn();
             Assert.Equal("CoverPageMain", Screen);
@@ -61,7 +61,7 @@ namespace SeiMobile.Tests
         [Theory]
         [InlineData("sam.twoseats@example.org", "two-seats", "Your account is attached to multiple positions. Contact your agency if this is an error.")]
         [InlineData("jane.filer@example.org", "wrong", "The e-mail or password is not correct.")]
-        public void J3_login_refused_stays_with_the_message(string email, string password, string message)
+        public void login_refused_stays_with_the_message(string email, string password, string message)
         {
             LogIn(email, password);
             Assert.Equal("Main", Screen);
@@ -70,7 +70,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J3_login_without_the_server_shows_the_error_text()
+        public void login_without_the_server_shows_the_error_text()
         {
             WithoutServer(() => LogIn());
             Assert.Equal("Main", Screen);
@@ -78,7 +78,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J4_need_password_has_the_server_mail_it()
+        public void need_password_has_the_server_mail_it()
         {
             Device.Launch(false);
             Do("click btnNeedPassword", "type etNeedPasswordEmail Jane.Filer@example.org", "click btnNeedPasswordSubmit");
@@ -87,7 +87,7 @@ namespace SeiMobile.Tests
         }
 
         [Fact]
-        public void J4_need_password_checks_the_field_and_shows_a_refusal()
+        public void need_password_checks_the_field_and_shows_a_refusal()
         {
             Device.Launch(false);
             Do("click btnNeedPassword", "click btnNeedPasswordSubmit");
